@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using audProjectSettings;
 using rage.Compiler;
 using rage.Fields;
 using rage.ToolLib;

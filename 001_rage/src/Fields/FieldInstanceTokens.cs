@@ -1,4 +1,3 @@
-using audProjectSettings;
 using rage.Compiler;
 using rage.ToolLib;
 using rage.ToolLib.Encryption;

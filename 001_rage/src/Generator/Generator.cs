@@ -347,4 +347,44 @@ namespace rage.Generator
 
 		private FilterCondition m_metadataNameFilterCondition;
 	}
+
+    /// <summary>
+    /// Reads an Output element. Its path is required and is taken relative to the working path.
+    /// </summary>
+    public class GenerateMetadataOutput
+    {
+		private enum ParseTokens
+		{
+			Output,
+			path
+		}
+
+        public GenerateMetadataOutput( string workingPath, XElement element )
+        {
+            if ( element == null )
+                throw new ArgumentNullException( "element" );
+
+            Process( workingPath, element );
+        }
+
+        public string Path
+        {
+            get { return m_path; }
+            private set { m_path = value; }
+        }
+
+        private void Process( string workingPath, XElement element )
+        {
+            if ( element.Name != ParseTokens.Output.ToString() )
+                throw new ArgumentException( string.Format( "Expected element of type \"{0}\".", ParseTokens.Output ) );
+
+            XAttribute path = element.Attribute( ParseTokens.path.ToString() );
+            if ( path == null )
+                throw new FormatException( string.Format( "An \"{0}\" element must have a \"{1}\" attribute.", ParseTokens.Output, ParseTokens.path ) );
+
+            Path = System.IO.Path.Combine( workingPath, path.Value );
+        }
+
+        private string m_path;
+    }
 }

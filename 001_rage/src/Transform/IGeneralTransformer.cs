@@ -1,4 +1,3 @@
-using audProjectSettings;
 using rage.ToolLib;
 using rage.ToolLib.Encryption;
 using rage.ToolLib.Logging;

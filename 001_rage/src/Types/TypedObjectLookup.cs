@@ -1,4 +1,3 @@
-using audProjectSettings;
 using rage.Compiler;
 using rage.Fields;
 using rage.ToolLib;

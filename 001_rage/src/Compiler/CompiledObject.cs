@@ -1,0 +1,10 @@
+using System;
+
+namespace rage.Compiler
+{
+    public class CompiledObject
+    {
+        public string Name { get; set; }
+        public UInt32 Offset { get; set; }
+    }
+}
