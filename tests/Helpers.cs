@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using rage.ToolLib;
 using rage.ToolLib.Logging;
+using Visualization.Core;
+using Xunit;
 
 namespace Tests
 {
@@ -39,6 +42,22 @@ namespace Tests
         {
             var stream = new MemoryStream(data);
             return Enumerable.Range(0, count).Select(i => BitConverter.ToUInt32(stream.ReadData(bigEndian, new byte[4]), 0)).ToArray();
+        }
+
+        public static VisualizerPacket Packet(VisualizationType type, bool bigEndian, byte[] body)
+        {
+            var packet = new VisualizerPacket(Of(bigEndian, (byte)type, 0u, (ushort)body.Length, (byte)0), 0, bigEndian);
+            packet.SetData(body);
+            return packet;
+        }
+
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int waited = 0; !condition(); waited += 20)
+            {
+                Assert.True(waited < 10000, "timed out");
+                Thread.Sleep(20);
+            }
         }
 
         public static string Settings

@@ -30,5 +30,10 @@ namespace Visualization.Core
         WaveSlotLoadRequested = 11,
         WaveSlotLoadCompleted = 12,
         WaveSlotLoadDenied = 13,
+
+        /// <summary>
+        /// Marks a packet type to drop.
+        /// </summary>
+        Invalid = 0xFF,
     }
 }
