@@ -186,7 +186,7 @@ namespace Tests
 
         public static byte[] VirtualVoiceRecord(bool bigEndian, int i)
         {
-            return Bytes.Of(bigEndian, 1UL << 40 | (ulong)i, -5 - i, 2u, 0xC0FFEEu + (uint)i, 0.25f, 0.75f, 0.5f, 1.5f, (ushort)(300 + i), (byte)1, (byte)2, (byte)3, (byte)(i == 0 ? 5 : 2));
+            return Bytes.Of(bigEndian, (1UL << 40) + (uint)i, -5 - i, 2u, 0xC0FFEEu + (uint)i, 0.25f, 0.75f, 0.5f, 1.5f, (ushort)(300 + i), (byte)1, (byte)2, (byte)3, (byte)(i == 0 ? 5 : 2));
         }
 
         [Fact]
