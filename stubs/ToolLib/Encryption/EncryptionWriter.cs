@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Text;
+using rage.ToolLib.Writer;
 
 namespace rage.ToolLib.Encryption
 {
@@ -14,8 +15,8 @@ namespace rage.ToolLib.Encryption
     public class EncryptionWriter
     {
         private readonly IEncrypter m_encrypter;
-        private readonly bool m_isBigEndian;
         private readonly MemoryStream m_buffer = new MemoryStream();
+        private readonly IWriter m_writer;
 
         /// <summary>
         /// A null encrypter means none.
@@ -23,7 +24,7 @@ namespace rage.ToolLib.Encryption
         public EncryptionWriter(IEncrypter encrypter, bool isBigEndian, Encoding encoding)
         {
             m_encrypter = encrypter;
-            m_isBigEndian = isBigEndian;
+            m_writer = new StreamDataWriter(m_buffer, isBigEndian, encoding);
         }
 
         public void Write(UInt32 value)
@@ -41,11 +42,7 @@ namespace rage.ToolLib.Encryption
         /// </summary>
         public void Write(byte[] data, bool flip)
         {
-            if (flip && m_isBigEndian)
-            {
-                data = data.Reverse();
-            }
-            m_buffer.Write(data, 0, data.Length);
+            m_writer.Write(data, flip);
         }
 
         public byte[] getOutputData(bool encrypt)
