@@ -86,6 +86,23 @@ namespace Tests
             game.Close();
             Bytes.WaitFor(() => disconnected == 1);
             Assert.Equal(1, connected);
+
+            // After a big-endian game leaves, the next game's little-endian header is read.
+            Assert.False(network.IsBigEndian);
+            Assert.Equal(2, endianChanged);
+            game = new TcpClient("127.0.0.1", port);
+            stream = game.GetStream();
+            stream.ReadTimeout = 10000;
+            platform = Bytes.Of(false, (byte)VisualizationType.SetRuntimePlatform, 0u, (ushort)2, (byte)0, (byte)'P', (byte)'C');
+            stream.Write(platform, 0, platform.Length);
+            Assert.Equal((byte)VisualizationType.MessageReceipt, Read(stream, 8)[0]);
+            Assert.False(network.IsBigEndian);
+            data = Bytes.Of(false, (byte)VisualizationType.PhysicalVoiceData, 5u, (ushort)1, (byte)0, (byte)7);
+            stream.Write(data, 0, data.Length);
+            Bytes.WaitFor(() => arrived == 2);
+            Assert.False(network.Receive().IsBigEndian);
+            game.Close();
+            Bytes.WaitFor(() => disconnected == 2);
             network.Stop();
             Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", port));
         }

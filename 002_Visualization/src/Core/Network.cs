@@ -183,6 +183,13 @@ namespace Visualization.Core
             if (!IsConnected)
             {
                 m_disconnected.Raise();
+
+                // The next game names its platform with a header in the starting order.
+                if (IsBigEndian)
+                {
+                    IsBigEndian = false;
+                    m_endianChanged.Raise();
+                }
             }
         }
 
