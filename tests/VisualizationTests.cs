@@ -49,6 +49,19 @@ namespace Tests
             return data;
         }
 
+        /// <summary>
+        /// Names the game's platform with a little-endian header and takes the receipt.
+        /// </summary>
+        static NetworkStream NamePlatform(TcpClient game, string tag)
+        {
+            NetworkStream stream = game.GetStream();
+            stream.ReadTimeout = 10000;
+            byte[] platform = Bytes.Of(false, (byte)VisualizationType.SetRuntimePlatform, 0u, (ushort)tag.Length, (byte)0).Concat(Encoding.ASCII.GetBytes(tag)).ToArray();
+            stream.Write(platform, 0, platform.Length);
+            Assert.Equal((byte)VisualizationType.MessageReceipt, Read(stream, 8)[0]);
+            return stream;
+        }
+
         [Fact]
         public void NetworkTalksToTheGame()
         {
@@ -60,13 +73,9 @@ namespace Tests
             network.DataArrived += () => ++arrived;
             network.Start();
             var game = new TcpClient("127.0.0.1", port);
-            NetworkStream stream = game.GetStream();
-            stream.ReadTimeout = 10000;
             Bytes.WaitFor(() => network.IsConnected);
 
-            byte[] platform = Bytes.Of(false, (byte)VisualizationType.SetRuntimePlatform, 0u, (ushort)3, (byte)0, (byte)'P', (byte)'P', (byte)'C');
-            stream.Write(platform, 0, platform.Length);
-            Assert.Equal((byte)VisualizationType.MessageReceipt, Read(stream, 8)[0]);
+            NetworkStream stream = NamePlatform(game, "PPC");
             Assert.True(network.IsBigEndian);
             Assert.Equal(1, endianChanged);
 
@@ -91,11 +100,7 @@ namespace Tests
             Assert.False(network.IsBigEndian);
             Assert.Equal(2, endianChanged);
             game = new TcpClient("127.0.0.1", port);
-            stream = game.GetStream();
-            stream.ReadTimeout = 10000;
-            platform = Bytes.Of(false, (byte)VisualizationType.SetRuntimePlatform, 0u, (ushort)2, (byte)0, (byte)'P', (byte)'C');
-            stream.Write(platform, 0, platform.Length);
-            Assert.Equal((byte)VisualizationType.MessageReceipt, Read(stream, 8)[0]);
+            stream = NamePlatform(game, "PC");
             Assert.False(network.IsBigEndian);
             data = Bytes.Of(false, (byte)VisualizationType.PhysicalVoiceData, 5u, (ushort)1, (byte)0, (byte)7);
             stream.Write(data, 0, data.Length);
