@@ -82,6 +82,7 @@ namespace Tests
         [InlineData("NotEqual", "door_01", "door_01", false)]
         [InlineData("DoesNotContain", "door_01", "x", true)]
         [InlineData("Regex", "door_01", "^D.*1$", true)]
+        [InlineData("Regex", "door_01", "^door_\\d+$", true)]
         [InlineData("unknown", "door_01", "door", false)]
         [InlineData("DoesNotContain", "door_01", "*", true)]
         public void InputFiltersNames(string condition, string name, string filter, bool expected)

@@ -156,7 +156,7 @@ namespace rage.Generator
                             break;
                     }
                 }
-                catch ( Exception )
+                catch ( ArgumentException )
                 {
                     throw new ApplicationException( string.Format( "Unrecognised child element: {0}", element.Name ) );
                 }
@@ -245,7 +245,8 @@ namespace rage.Generator
 
 		/// <summary>
 		/// Both the name and the stored filter are uppercased, so every condition compares
-		/// case-insensitively. For example, "door_01" with filter "DOOR" and StartsWith matches.
+		/// case-insensitively; a Regex pattern is kept as written and matched ignoring case. For
+		/// example, "door_01" with filter "DOOR" and StartsWith matches.
 		/// </summary>
 		public bool IsMatch(string value)
 		{
@@ -275,10 +276,10 @@ namespace rage.Generator
 				case FilterCondition.DoesNotContain:
 					return m_matchAll || (!value.Contains(m_metadataNameFilter));
 
-				// The pattern is the uppercased filter text and is tested against the uppercased
-				// name.
+				// The pattern is the filter text as written, so escapes such as \d keep their
+				// meaning, and is tested against the uppercased name ignoring case.
 				case FilterCondition.Regex:
-					return m_matchAll || System.Text.RegularExpressions.Regex.IsMatch(value, m_metadataNameFilter);
+					return m_matchAll || System.Text.RegularExpressions.Regex.IsMatch(value, m_metadataNameFilter, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
 				default:
 					return false;
@@ -313,7 +314,7 @@ namespace rage.Generator
 					throw new FormatException(string.Format(FORMAT_MISSING_REQUIRED_ATTRIBUTE, ParseTokens.Input, InputType.Objects, ParseTokens.metadataNameFilter));
 
 				// The filter is uppercased here, once, so that IsMatch only needs to uppercase the
-				// incoming name.
+				// incoming name; a Regex pattern is set back to its text below.
 				MetadataNameFilter = metadataNameFilter.Value.ToUpper();
 				// Only a filter that is exactly "*" matches all. "A*" is compared literally under
 				// the chosen condition.
@@ -325,6 +326,8 @@ namespace rage.Generator
 				XAttribute metadataNameFilterCondition = element.Attribute(ParseTokens.metadataNameFilterCondition.ToString());
 				// A missing or unrecognised condition falls back to Equals.
 				MetadataNameFilterCondition = metadataNameFilterCondition == null ? FilterCondition.Equals : Enum<FilterCondition>.TryParse(metadataNameFilterCondition.Value, true, FilterCondition.Equals);
+				if (MetadataNameFilterCondition == FilterCondition.Regex)
+					MetadataNameFilter = metadataNameFilter.Value;
 			}
 
             // Without a filemask attribute, FileMask stays null.
