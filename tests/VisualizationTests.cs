@@ -79,8 +79,11 @@ namespace Tests
             Assert.True(network.IsBigEndian);
             Assert.Equal(1, endianChanged);
 
+            // The body's last byte arrives after a poll has read the header.
             byte[] data = Bytes.Of(true, (byte)VisualizationType.PhysicalVoiceData, 5u, (ushort)2, (byte)0, (byte)7, (byte)9);
-            stream.Write(data, 0, data.Length);
+            stream.Write(data, 0, data.Length - 1);
+            System.Threading.Thread.Sleep(300);
+            stream.Write(data, data.Length - 1, 1);
             Bytes.WaitFor(() => arrived == 1);
             VisualizerPacket packet = network.Receive();
             Assert.Equal(new object[] { VisualizationType.PhysicalVoiceData, (ushort)2, true }, new object[] { packet.Type, packet.Size, packet.IsBigEndian });

@@ -208,18 +208,20 @@ namespace Visualization.Categories
             }
 
             // Read the metadata into the ObjectLookup
-            FileStream stream = File.OpenRead(metaDataFilePath);
-            var temp = new byte[4];
-            // Skips 4 bytes, then reads two chunk sizes; each size word is counted with the 4
-            // bytes before the chunk body. With sizes 100 and 40, the lookup data starts at byte
-            // 152.
-            stream.Read(temp, 0, 4);
-            uint size = GetChunkSize(stream);
-            stream.Seek(size + 8, SeekOrigin.Begin);
-            uint size2 = GetChunkSize(stream);
-            stream.Seek(size + size2 + 12, SeekOrigin.Begin);
-            m_objectLookup.Clear();
-            m_objectLookup.Deserialize(stream, m_config.IsBigEndian);
+            using (FileStream stream = File.OpenRead(metaDataFilePath))
+            {
+                var temp = new byte[4];
+                // Skips 4 bytes, then reads two chunk sizes; each size word is counted with the 4
+                // bytes before the chunk body. With sizes 100 and 40, the lookup data starts at
+                // byte 152.
+                stream.Read(temp, 0, 4);
+                uint size = GetChunkSize(stream);
+                stream.Seek(size + 8, SeekOrigin.Begin);
+                uint size2 = GetChunkSize(stream);
+                stream.Seek(size + size2 + 12, SeekOrigin.Begin);
+                m_objectLookup.Clear();
+                m_objectLookup.Deserialize(stream, m_config.IsBigEndian);
+            }
         }
 
         private void BuildCategoryHierarchy()

@@ -57,6 +57,10 @@ namespace Visualization.Core
         private readonly Queue<byte[]> m_sendQueue;
         private readonly IServer m_server;
         /// <summary>
+        /// Each client's packet whose header was read but whose body had not all arrived.
+        /// </summary>
+        private readonly Dictionary<IClient, VisualizerPacket> m_pendingPackets;
+        /// <summary>
         /// Counts clients, so Connected fires only on the first connect and Disconnected only when
         /// the last client leaves.
         /// </summary>
@@ -75,6 +79,7 @@ namespace Visualization.Core
             m_projectSettings = projectSettings;
             m_receiveQueue = new Queue<VisualizerPacket>();
             m_sendQueue = new Queue<byte[]>();
+            m_pendingPackets = new Dictionary<IClient, VisualizerPacket>();
 
             // Receipt header is built once and reused; only its timestamp bytes are rewritten
             // before each reply.
@@ -99,6 +104,7 @@ namespace Visualization.Core
 
                 m_processingThread = new Thread(Process);
                 m_processingThread.Name = "Visualizer - Network";
+                m_processingThread.IsBackground = true;
                 m_processingThread.Start();
             }
         }
@@ -179,6 +185,7 @@ namespace Visualization.Core
             // Runs on the server's callback, so the count and events follow the server's
             // threading, not the caller's.
             --m_connectedCount;
+            m_pendingPackets.Remove(client);
 
             if (!IsConnected)
             {
@@ -230,15 +237,17 @@ namespace Visualization.Core
         {
             foreach (IClient client in m_server.Clients)
             {
-                byte[] header;
+                byte[] header = null;
+                VisualizerPacket visualizerPacket;
 
                 // Reads headers until the client has no full header left, so one pass drains all
-                // buffered packets.
-                while ((header = client.Read(VisualizerPacket.PacketHeaderSize)) != null)
+                // buffered packets. A packet whose body was short on an earlier pass comes first.
+                while (m_pendingPackets.TryGetValue(client, out visualizerPacket) ||
+                       (header = client.Read(VisualizerPacket.PacketHeaderSize)) != null)
                 {
                     // Headers are decoded with the current byte order, which only changes after a
                     // platform message is handled.
-                    var visualizerPacket = new VisualizerPacket(header, 0, IsBigEndian);
+                    visualizerPacket = visualizerPacket ?? new VisualizerPacket(header, 0, IsBigEndian);
 
                     // Platform messages are answered here and never reach visualizers; receipts
                     // and invalid types are dropped after the header without reading a body.
@@ -250,6 +259,12 @@ namespace Visualization.Core
                              visualizerPacket.Type != VisualizationType.MessageReceipt)
                     {
                         HandleVisualizerPacket(client, visualizerPacket);
+                    }
+
+                    // Its body is still short, so the rest of it waits for the next pass.
+                    if (m_pendingPackets.ContainsKey(client))
+                    {
+                        break;
                     }
                 }
             }
@@ -299,18 +314,20 @@ namespace Visualization.Core
             }
         }
 
-        private static bool ReadPacketContent(IClient client, VisualizerPacket visualizerPacket)
+        private bool ReadPacketContent(IClient client, VisualizerPacket visualizerPacket)
         {
-            // If the body is not fully available, the packet is discarded, and its header has
-            // already been consumed.
+            // If the body is not fully available, the packet is kept for the client, its header
+            // already consumed, and its body is read on a later pass.
             byte[] data = client.Read(visualizerPacket.Size);
 
             if (data != null)
             {
+                m_pendingPackets.Remove(client);
                 visualizerPacket.SetData(data);
                 return true;
             }
             
+            m_pendingPackets[client] = visualizerPacket;
             return false;
         }
 

@@ -23,6 +23,7 @@ namespace Visualization.Core
             {
                 m_workerThread = new Thread( Process );
                 m_workerThread.Name = "Visualizer - Processing";
+                m_workerThread.IsBackground = true;
                 m_workerThread.Start( m_jobQueue );
             }
         }
@@ -42,7 +43,10 @@ namespace Visualization.Core
         public void ClearJobs()
         {
             Stop();
-            m_jobQueue.Clear();
+            lock ( m_jobQueue )
+            {
+                m_jobQueue.Clear();
+            }
             Start();
         }
 
