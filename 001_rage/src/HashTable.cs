@@ -40,7 +40,7 @@ namespace rage
                 // check if the hashes are actually the same value
                 if (hashLookup[key].ToUpper() != value.ToUpper())
                 {
-                    log.Warning("Hash collision for hash " + key + " detected. (" + value + " and " + hashLookup[key] + ")", new object[0]);
+                    log.Warning("Hash collision for hash " + key + " detected. (" + value + " and " + hashLookup[key] + ")");
                 }
             }
 
@@ -51,9 +51,8 @@ namespace rage
         {
             EncryptionWriter enc = new EncryptionWriter(encrypter, output.IsBigEndian, output.Encoding);
             // write header
-            enc.Write((UInt32)version);
-            int hashTableSize = this.hashLookup.Count;
-            enc.Write((int)hashTableSize);
+            enc.Write(version);
+            enc.Write(this.hashLookup.Count);
             UInt32 hashDataOffset = 0;
             // Sorting puts both the index and the string data in ascending key order.
             List<uint> keys = hashLookup.Keys.ToList();

@@ -41,8 +41,7 @@ namespace rage
 
                 // Falls back to a case-insensitive runtime lookup that throws if the type is
                 // missing, instead of returning null.
-                Type returnType = Type.GetType(typeString, true, true);
-                return returnType;
+                return Type.GetType(typeString, true, true);
             }
             
             return null; //there wasn't a match

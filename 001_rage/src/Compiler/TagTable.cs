@@ -83,15 +83,14 @@ namespace rage.Compiler
         {
             EncryptionWriter enc = new EncryptionWriter(encrypter, output.IsBigEndian, output.Encoding);
             // write header
-            UInt32 tagidTableSize = (UInt32)this.tagListTable.Count;
-            enc.Write((UInt32)tagidTableSize);
+            enc.Write((UInt32)this.tagListTable.Count);
             for (int i = 0; i < tagListTable.Count; i++)
             {
                 TagListEntry item = tagListTable[i];
                 // write offset into the bigList
-                enc.Write((UInt32)item.Offset);
+                enc.Write(item.Offset);
                 // size of the tagList on the corresponding offset
-                enc.Write((Int32)item.tagListData.Count);
+                enc.Write(item.tagListData.Count);
             }
 
             // write the actual tag data
@@ -99,7 +98,7 @@ namespace rage.Compiler
             {
                 foreach (UInt32 tagData in item.tagListData)
                 {
-                    enc.Write((UInt32)tagData);
+                    enc.Write(tagData);
                 }
             }
 
