@@ -16,7 +16,7 @@ namespace Visualization.Core
     public class Network : INetwork, IDisposable
     {
         #region Events
-        /// <see cref="INetworkConnection.EndianChanged"/>
+        /// <see cref="INetwork.EndianChanged"/>
         public event Action EndianChanged
         { 
             add { m_endianChanged += value; }
@@ -24,7 +24,7 @@ namespace Visualization.Core
         }
         private Action m_endianChanged;
 
-        /// <see cref="INetworkConnection.Connected"/>
+        /// <see cref="INetwork.Connected"/>
         public event Action Connected
         {
             add { m_connected += value; }
@@ -32,7 +32,7 @@ namespace Visualization.Core
         }
         private Action m_connected;
         
-        /// <see cref="INetworkConnection.Disconnected"/>
+        /// <see cref="INetwork.Disconnected"/>
         public event Action Disconnected
         {
             add { m_disconnected += value; }
@@ -40,7 +40,7 @@ namespace Visualization.Core
         }
         private Action m_disconnected;
         
-        /// <see cref="INetworkConnection.DataArrived"/>
+        /// <see cref="INetwork.DataArrived"/>
         public event Action DataArrived
         {
             add { m_dataArrived += value; }
@@ -87,7 +87,7 @@ namespace Visualization.Core
             m_receiptMsg[0] = (byte)VisualizationType.MessageReceipt;
         }
 
-        #region IVisualizationNetwork
+        #region INetwork
         /// <summary>
         /// Start the network.
         /// </summary>
@@ -109,16 +109,16 @@ namespace Visualization.Core
             }
         }
 
-        /// <see cref="INetworkConnection.IsBigEndian"/>
+        /// <see cref="INetwork.IsBigEndian"/>
         public bool IsBigEndian { get; private set; }
 
-        /// <see cref="INetworkConnection.IsConnected"/>
+        /// <see cref="INetwork.IsConnected"/>
         public bool IsConnected
         {
             get { return m_connectedCount > 0; }
         }
 
-        /// <see cref="IVisualizationNetwork.Send"/>
+        /// <see cref="INetwork.Send"/>
         public void Send(VisualizationType type, byte[] data, ushort length)
         {
             // A null buffer counts as zero bytes, so only a length of zero is accepted with no
@@ -138,7 +138,7 @@ namespace Visualization.Core
             }
         }
 
-        /// <see cref="IVisualizationNetwork.Receive"/>
+        /// <see cref="INetwork.Receive"/>
         public VisualizerPacket Receive()
         {
             VisualizerPacket packet = null;
@@ -154,7 +154,7 @@ namespace Visualization.Core
             return packet;
         }
 
-        /// <see cref="IVisualizationNetwork.Stop"/>
+        /// <see cref="INetwork.Stop"/>
         public void Stop()
         {
             if (m_processingThread != null && m_processingThread.IsAlive)
@@ -398,7 +398,7 @@ namespace Visualization.Core
             // Data
             if (length > 0)
             {
-                Array.Copy(data, 0, outgoingPacket, 8, length);
+                Array.Copy(data, 0, outgoingPacket, VisualizerPacket.PacketHeaderSize, length);
             }
 
             return outgoingPacket;
