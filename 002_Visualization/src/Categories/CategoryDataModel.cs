@@ -17,7 +17,7 @@ namespace Visualization.Categories
     /// </summary>
     public class CategoryDataModel : ICategoryDataModel
     {
-        #region Properties
+        #region Fields
         private readonly ICategoryDataConfig m_config;
 
         /// <summary>
@@ -150,15 +150,12 @@ namespace Visualization.Categories
         {
             // The root category must appear in the packet, or the lookup throws.
             m_data.Root = new TreeNode<CategoryData>(null) { Data = categoryDataLookup[m_categoryHierarchyTree.Root.Data] };
-            TreeNode<CategoryData> dataRoot = m_data.Root;
-            BuildCategoryDataTree(dataRoot, m_categoryHierarchyTree.Root, categoryDataLookup);
+            BuildCategoryDataTree(m_data.Root, m_categoryHierarchyTree.Root, categoryDataLookup);
         }
 
         private static void BuildCategoryDataTree(TreeNode<CategoryData> categoryNode, TreeNode<string> categoryHierarchyNode, IDictionary<string, CategoryData> categoryDataLookup)
         {
-            var children = categoryHierarchyNode.Children;
-
-            foreach (TreeNode<string> child in children)
+            foreach (TreeNode<string> child in categoryHierarchyNode.Children)
             {
                 CategoryData categoryData;
                 // Categories absent from the packet are left out along with all their descendants.
