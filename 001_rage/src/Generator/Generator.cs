@@ -97,7 +97,7 @@ namespace rage.Generator
 			if ( xTarget == null )
                 throw new FormatException( string.Format( "A \"{0}\" element must have a \"{1}\" attribute", ParseTokens.GenerateMetadata, ParseTokens.target ) );
 
-			// The target value is parsed twice: here for the generator type and at 108 for its
+			// The target value is parsed twice: here for the generator type and below for its
 			// arguments.
 			Type generatorType = m_typeParser.GetType( xTarget.Value );
 			if ( generatorType != null )
